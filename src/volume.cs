@@ -310,6 +310,29 @@ namespace volumizer {
 			}
 		}
 		
+		// counts the values and draws the histogram into img, one column per lookup segment
+		public void makeHisto() {
+			int[] count = new int[xres];
+			int max = 0;
+			
+			for (int k=0; k<dc.zdim; k++)
+				for (int j=0; j<dc.ydim; j++)
+					for (int i=0; i<dc.xdim; i++) {
+						int x = dc.val[i,j,k]*xres/4096;
+						count[x]++;
+						if (count[x]>max) max = count[x];
+					}
+			
+			// logarithmic heights, so every non-empty column shows and the tallest fills img
+			for (int x=0; x<xres; x++) {
+				if (count[x]==0) continue;
+				int h = (int)Math.Ceiling(yres*Math.Log(1+count[x])/Math.Log(1+max));
+				for (int j=yres-h; j<yres; j++)
+					img.SetPixel(x,j,Color.Gray);
+			}
+			drawLines();
+		}
+		
 		// generates line and barbar
 		public void drawLines() {
 			// Drawing goes onto a fresh copy of img each time, so earlier curves never build up on
