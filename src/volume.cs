@@ -362,8 +362,8 @@ namespace volumizer {
 			// generate barbar
 			for (int i=m1.x;i<=m2.x-1; i++) {
 				// Interpolation weight for the bar: 0 at m1.x and 1 at m2.x-1. A segment one pixel
-				// wide divides zero by zero.
-				percentage = (float)(i-m1.x)/(float)(m2.x-1-m1.x);
+				// wide takes m1's colour.
+				percentage = (m2.x-1 > m1.x) ? (float)(i-m1.x)/(float)(m2.x-1-m1.x) : 0;
 				Vector col = (percentage*m2.color) + ((1-percentage)*m1.color);
 				c = Color.FromArgb((int)(255*col.x),(int)(255*col.y),(int)(255*col.z));
 				for (int j=0;j<20;j++)
@@ -404,6 +404,15 @@ namespace volumizer {
 					p.color.y = (float)(dlg.Color.G/255.0f);
 					p.color.z = (float)(dlg.Color.B/255.0f);
 					drawLines();
+					break;
+				
+				case "clear":
+					// the end markers stay, as they cannot be moved either
+					if (p.moveable) {
+						marks.Remove(p);
+						pBox.Controls.Remove(p);
+						drawLines();
+					}
 					break;
 									
 				default:
