@@ -233,7 +233,7 @@ namespace volumizer {
 			this.label6.Name = "label6";
 			this.label6.Size = new System.Drawing.Size(64, 20);
 			this.label6.TabIndex = 18;
-			this.label6.Text = "x resolution";
+			this.label6.Text = "y resolution";
 			// 
 			// label5
 			// 
@@ -241,7 +241,7 @@ namespace volumizer {
 			this.label5.Name = "label5";
 			this.label5.Size = new System.Drawing.Size(64, 20);
 			this.label5.TabIndex = 17;
-			this.label5.Text = "y resolution";
+			this.label5.Text = "x resolution";
 			// 
 			// numYres
 			// 

@@ -396,7 +396,7 @@ namespace volumizer
 					ray.pos = tmpy;
 				}
 
-				tmpy = tmpz + y*pstep*cam.up;
+				tmpy = tmpz + (y+1)*pstep*cam.up;
 				ray.pos = tmpy;
 			}
 
