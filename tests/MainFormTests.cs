@@ -52,12 +52,8 @@ public class MainFormTests {
 			Assert.True(last.x == 1 && last.y == 1 && last.z == 1 && last.w == 1);
 			Assert.Equal(e_renderDir.free, f.v2d.rd);
 			Assert.Equal(new Size(150, 150), f.v2d.img.Size);
-			Color c = f.v2d.img.GetPixel(0, 0);
-			bool flat = true;
-			for (int y=0; y<150; y++)
-				for (int x=0; x<150; x++)
-					if (f.v2d.img.GetPixel(x, y) != c) flat = false;
-			Assert.False(flat);
+			int[] p = pixels(f.v2d.img);
+			Assert.Contains(p, c => c != p[0]);
 		}
 	}
 
