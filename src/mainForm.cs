@@ -483,6 +483,7 @@ namespace volumizer {
 			// bitmap of that size.
 			v2d.xres = (int) this.numXres.Value;
 			v2d.yres = (int) this.numYres.Value;
+			v2d.img.Dispose();
 			v2d.img = new Bitmap(v2d.xres, v2d.yres);
 			v2d.renderOrth(cam);
 			v2d.Size = v2d.img.Size + v2d.Bounds.Size - v2d.ClientRectangle.Size + new System.Drawing.Size(8,8);
@@ -503,7 +504,7 @@ namespace volumizer {
 			// is. On failure the old brightness is kept.
 			IFormatProvider culture = new CultureInfo("en-US", true);
 			try {
-				v2d.bright = float.Parse(brightBox.Text, NumberStyles.Any, culture);
+				v2d.bright = float.Parse(brightBox.Text, NumberStyles.Float, culture);
 			}
 			catch (Exception) {
 				MessageBox.Show("invalid bright number");

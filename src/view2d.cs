@@ -408,6 +408,7 @@ namespace volumizer
 		public void changeDir(e_renderDir dir)
 		{
 			rd = dir;
+			if (img != null) img.Dispose();
 			
 			switch(rd)
 			{

@@ -40,25 +40,26 @@ namespace volumizer {
 		/// </summary>
 		/// <param name="filename"></param>
 		public void readFile(string filename) {
-			FileStream fs = new FileStream(filename,FileMode.Open,FileAccess.Read);
-			BinaryReader r = new BinaryReader(fs);
+			using (FileStream fs = new FileStream(filename,FileMode.Open,FileAccess.Read)) {
+				BinaryReader r = new BinaryReader(fs);
 			
-			// The three header values give the voxel counts per axis; a zero in any of them makes
-			// the edge loops below index -1.
-			xdim = r.ReadUInt16();
-			ydim= r.ReadUInt16();
-			zdim= r.ReadUInt16();
-			maxval=0;
+				// The three header values give the voxel counts per axis; a zero in any of them makes
+				// the edge loops below index -1.
+				xdim = r.ReadUInt16();
+				ydim= r.ReadUInt16();
+				zdim= r.ReadUInt16();
+				maxval=0;
 			
-			val = new ushort[xdim,ydim,zdim];
-			// The file stores x fastest, then y, then z, so the loop order must match the layout
-			// on disk.
-			for (int k=0; k<zdim;k++)
-				for (int j=0; j<ydim;j++)
-					for (int i=0; i<xdim;i++) {
-						val[i,j,k] = r.ReadUInt16();
-						if (val[i,j,k]>maxval) maxval = val[i,j,k];
-					}
+				val = new ushort[xdim,ydim,zdim];
+				// The file stores x fastest, then y, then z, so the loop order must match the layout
+				// on disk.
+				for (int k=0; k<zdim;k++)
+					for (int j=0; j<ydim;j++)
+						for (int i=0; i<xdim;i++) {
+							val[i,j,k] = r.ReadUInt16();
+							if (val[i,j,k]>maxval) maxval = val[i,j,k];
+						}
+			}
 						
 			norm = new Vector[xdim,ydim,zdim];
 			
@@ -337,6 +338,7 @@ namespace volumizer {
 		public void drawLines() {
 			// Drawing goes onto a fresh copy of img each time, so earlier curves never build up on
 			// the base image.
+			if (pBox.Image != null) pBox.Image.Dispose();
 			pBox.Image = (System.Drawing.Bitmap) img.Clone();
 			graphics = Graphics.FromImage(pBox.Image);
 
@@ -398,7 +400,8 @@ namespace volumizer {
 				case "color":
 					ColorDialog dlg = new ColorDialog();
 					dlg.FullOpen=true;
-					dlg.ShowDialog();
+					if (dlg.ShowDialog() != DialogResult.OK)
+						break;
 					p.BackColor = dlg.Color;
 					p.color.x = (float)(dlg.Color.R/255.0f);
 					p.color.y = (float)(dlg.Color.G/255.0f);
