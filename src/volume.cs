@@ -319,7 +319,7 @@ namespace volumizer {
 			for (int k=0; k<dc.zdim; k++)
 				for (int j=0; j<dc.ydim; j++)
 					for (int i=0; i<dc.xdim; i++) {
-						int x = dc.val[i,j,k]*xres/4096;
+						int x = dc.val[i,j,k]*xres/lookup.Length;
 						count[x]++;
 						if (count[x]>max) max = count[x];
 					}
@@ -334,7 +334,7 @@ namespace volumizer {
 			drawLines();
 		}
 		
-		// generates line and barbar
+		// generates line and color bar
 		public void drawLines() {
 			// Drawing goes onto a fresh copy of img each time, so earlier curves never build up on
 			// the base image.
@@ -361,20 +361,20 @@ namespace volumizer {
 			Color c;
 			float percentage;
 			
-			// generate barbar
+			// generate color bar
 			for (int i=m1.x;i<=m2.x-1; i++) {
 				// Interpolation weight for the bar: 0 at m1.x and 1 at m2.x-1. A segment one pixel
 				// wide takes m1's colour.
 				percentage = (m2.x-1 > m1.x) ? (float)(i-m1.x)/(float)(m2.x-1-m1.x) : 0;
 				Vector col = (percentage*m2.color) + ((1-percentage)*m1.color);
 				c = Color.FromArgb((int)(255*col.x),(int)(255*col.y),(int)(255*col.z));
-				for (int j=0;j<20;j++)
+				for (int j=0;j<barimg.Height;j++)
 					barimg.SetPixel(i,j,c);
 			}
 			
 			
 			//generate lookup table
-			int index = (int)(4096/xres);
+			int index = lookup.Length/xres;
 			// Lookup indices run from m1.x*index to m2.x*index-1, so adjacent segments tile the
 			// table without overlap; e.g. xres=256 gives index=16 and a marker at x=10 maps to
 			// lookup[160].
@@ -403,9 +403,9 @@ namespace volumizer {
 					if (dlg.ShowDialog() != DialogResult.OK)
 						break;
 					p.BackColor = dlg.Color;
-					p.color.x = (float)(dlg.Color.R/255.0f);
-					p.color.y = (float)(dlg.Color.G/255.0f);
-					p.color.z = (float)(dlg.Color.B/255.0f);
+					p.color.x = dlg.Color.R/255.0f;
+					p.color.y = dlg.Color.G/255.0f;
+					p.color.z = dlg.Color.B/255.0f;
 					drawLines();
 					break;
 				
@@ -430,7 +430,7 @@ namespace volumizer {
 				Mark p = (Mark)sender;
 				// The drag offset captured on mouse down is added to the marker's current
 				// position.
-				int temp = e.X - _X + p.x;
+				int actX = e.X - _X + p.x;
 				int actY = e.Y - _Y + p.y;
 								
 				if  (p.moveable == true) { 
@@ -440,8 +440,8 @@ namespace volumizer {
 					int index = marks.IndexOf(p);
 					int rmin = ((Mark)marks[index-1]).x;
 					int rmax = ((Mark)marks[index+1]).x;
-					if (temp>rmin && temp<rmax && actY>0 && actY<this.yres)   
-						p.setPos(temp, actY);
+					if (actX>rmin && actX<rmax && actY>0 && actY<this.yres)   
+						p.setPos(actX, actY);
 					}
 				else  {
 					// End markers may only change height, keeping the curve anchored at both
