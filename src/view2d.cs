@@ -124,7 +124,7 @@ namespace volumizer
 			float tmax, tmax2;
 			float ax, ay, az;
 			Vector v, col;
-			int dir, len, len2, len3;
+			int dir, endx, endy, endz;
 			float rest;
 
 			rest = 1.0f;
@@ -134,12 +134,10 @@ namespace volumizer
 			// 0.0133.
 			float pstep = 2*cam.win.x/xres;
 
-			Vector tmpz = cam.pos + cam.win.x*cam.left - cam.win.x*cam.up;
-			ray = new Ray(tmpz, cam.at);
+			Vector corner = cam.pos + cam.win.x*cam.left - cam.win.x*cam.up;
+			ray = new Ray(corner, cam.at);
 
-			Vector tmpy = new Vector(tmpz.x, tmpz.y, tmpz.z);
-
-			DateTime start = System.DateTime.Now;
+			Vector pixelPos = new Vector(corner.x, corner.y, corner.z);
 
 			for(int y=0; y<yres; ++y)
 			{
@@ -204,19 +202,19 @@ namespace volumizer
 						int nx, ny, nz;
 
 						// ax, ay and az are the ray distances to the next cell boundary on each
-						// axis, and sx, sy and sz the distance per whole cell. len is the index at
-						// which the ray has left the volume.
+						// axis, and sx, sy and sz the distance per whole cell. endx, endy and endz are
+						// the indices at which the ray has left the volume.
 						if(ray.dir.x > 0)
 						{
 							nx = 1;
-							ax = System.Math.Abs((((((float)(x1 + 1))) - ray.pos.x))/ray.dir.x);
-							len = dc.xdim - 1;
+							ax = System.Math.Abs((x1 + 1 - ray.pos.x)/ray.dir.x);
+							endx = dc.xdim - 1;
 						}
 						else
 						{
 							nx = -1;
-							ax = System.Math.Abs((((((float)(x1))) - ray.pos.x))/ray.dir.x);
-							len = -1;
+							ax = System.Math.Abs((x1 - ray.pos.x)/ray.dir.x);
+							endx = -1;
 						}
 
 						// For a nearly parallel axis, the distance is set to MaxValue so that axis
@@ -227,14 +225,14 @@ namespace volumizer
 						if(ray.dir.y > 0)
 						{
 							ny = 1;
-							ay = System.Math.Abs((((((float)(y1 + 1))) - ray.pos.y))/ray.dir.y);
-							len2 = dc.ydim - 1;
+							ay = System.Math.Abs((y1 + 1 - ray.pos.y)/ray.dir.y);
+							endy = dc.ydim - 1;
 						}
 						else
 						{
 							ny = -1;
-							ay = System.Math.Abs((((((float)(y1))) - ray.pos.y))/ray.dir.y);
-							len2 = -1;
+							ay = System.Math.Abs((y1 - ray.pos.y)/ray.dir.y);
+							endy = -1;
 						}
 
 						if(System.Math.Abs(ray.dir.y) < 0.01)
@@ -243,16 +241,16 @@ namespace volumizer
 						if(ray.dir.z > 0)
 						{
 							nz = 1;
-							az = (((float)(z1 + 1))) - ray.pos.z;
+							az = z1 + 1 - ray.pos.z;
 							az = az/ray.dir.z;
-							len3 = dc.zdim - 1;
+							endz = dc.zdim - 1;
 						}
 						else
 						{
 							nz = -1;
-							az = (((float)(z1))) - ray.pos.z;
+							az = z1 - ray.pos.z;
 							az = az/ray.dir.z;
-							len3 = -1;
+							endz = -1;
 						}
 
 						if(System.Math.Abs(ray.dir.z)< 0.01)
@@ -272,7 +270,7 @@ namespace volumizer
 								if(ax < az)
 								{
 									x1 = x1 + nx;
-									if(x1 == len)
+									if(x1 == endx)
 										break;
 
 									tmax = ax;
@@ -282,7 +280,7 @@ namespace volumizer
 								else
 								{
 									z1 = z1 + nz;
-									if(z1 == len3)
+									if(z1 == endz)
 										break;
 
 									tmax = az;
@@ -295,7 +293,7 @@ namespace volumizer
 								if(ay < az)
 								{
 									y1 = y1 + ny;
-									if(y1 == len2)
+									if(y1 == endy)
 										break;
 
 									tmax = ay;
@@ -306,7 +304,7 @@ namespace volumizer
 								{
 									z1 = z1 + nz;
 
-									if(z1 == len3)
+									if(z1 == endz)
 										break;
 
 									tmax = az;
@@ -382,25 +380,24 @@ namespace volumizer
 
 								// Colour is composited front to back: each sample is scaled by the
 								// transparency still left.
-								col = col + I_local*w*rest*hist.lookup[(int)dc.val[x1, y1, z1]].getWeighted();
-								rest = rest*(1-hist.lookup[(int)dc.val[x1, y1, z1]].w * w);
+								col = col + I_local*w*rest*hist.lookup[dc.val[x1, y1, z1]].getWeighted();
+								rest = rest*(1-hist.lookup[dc.val[x1, y1, z1]].w * w);
 							}
 						}
 					}
 
 					col = bright*col;
 
-					tmpy = tmpy - pstep*cam.left;
+					pixelPos = pixelPos - pstep*cam.left;
 
 					img.SetPixel(x, y, col.getColor());
-					ray.pos = tmpy;
+					ray.pos = pixelPos;
 				}
 
-				tmpy = tmpz + (y+1)*pstep*cam.up;
-				ray.pos = tmpy;
+				pixelPos = corner + (y+1)*pstep*cam.up;
+				ray.pos = pixelPos;
 			}
 
-			TimeSpan diff = System.DateTime.Now - start;
 			pBox.Image = img;
 			pBox.Refresh();
 		}
@@ -415,7 +412,7 @@ namespace volumizer
 				case e_renderDir.x:
 				{
 					// On the x axis, image columns are y and rows are z.
-					img = new Bitmap((int)(dc.ydim), (int)(dc.zdim));
+					img = new Bitmap(dc.ydim, dc.zdim);
 					xres = dc.ydim;
 					yres = dc.zdim;
 					renderSlice(0);
@@ -425,7 +422,7 @@ namespace volumizer
 
 				case e_renderDir.y:
 				{
-					img = new Bitmap((int)(dc.xdim), (int)(dc.zdim));
+					img = new Bitmap(dc.xdim, dc.zdim);
 					xres = dc.xdim;
 					yres = dc.zdim;
 					renderSlice(0);
@@ -435,7 +432,7 @@ namespace volumizer
 
 				case e_renderDir.z:
 				{
-					img = new Bitmap((int)(dc.xdim), (int)(dc.ydim));
+					img = new Bitmap(dc.xdim, dc.ydim);
 					xres = dc.xdim;
 					yres = dc.ydim;
 					renderSlice(0);
