@@ -30,7 +30,7 @@ namespace volumizer {
 			// call, or it throws.
 			color.w = (float)(255-ny)/255;
 			// The control is 8x8, so offsetting by 4 centres it on (nx, ny).
-			base.Location = new Point(nx-4, ny-4);
+			this.Location = new Point(nx-4, ny-4);
 		}
 
 		int IComparable.CompareTo(object obj) {
